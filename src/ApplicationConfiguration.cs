@@ -1,0 +1,13 @@
+namespace FenvaBex {
+    static class ApplicationConfiguration {
+        /// <summary>
+        /// Must run before any window is created, because SetCompatibleTextRenderingDefault throws
+        /// once one exists.
+        /// </summary>
+        public static void Initialize() {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.SetHighDpiMode(HighDpiMode.SystemAware);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace FenvaBex.Helpers;
+
+/// <summary>
+/// Declared values rise with severity, Ok being 0.
+/// </summary>
+public enum HardwareHealthSeverity
+{
+    Ok,
+    Info,
+    Warning
+}
