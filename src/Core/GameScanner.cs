@@ -894,7 +894,7 @@ public static class GameScanner
             // Only top-level files count. Extensions are compared ignoring case, and an unreadable
             // folder counts as having none.
             return Directory.EnumerateFiles(directory, "*.*", SearchOption.TopDirectoryOnly)
-                .Any(f => ((ReadOnlySpan<string>)ConfigExtensions).Contains(Path.GetExtension(f), StringComparer.OrdinalIgnoreCase));
+                .Any(f => ConfigExtensions.Contains(Path.GetExtension(f), StringComparer.OrdinalIgnoreCase));
         }
         catch
         {
