@@ -1,6 +1,9 @@
 /* Stand-in for kernel32.dll (the Windows base API) under Mono on Linux: libkernel32.so answers
- * [DllImport("kernel32.dll")]. Called entry points only; each answers from this machine where Linux can tell.
- * Mono's own System.dll probes "Kernel32" (libKernel32.so), which this lowercase library does not answer. */
+ * [DllImport("kernel32.dll")]. Called entry points only; each answers from /proc or /sys where Linux can
+ * tell, otherwise with Windows' plain success answer. Mono's own System.dll probes "Kernel32"
+ * (libKernel32.so), which this lowercase library does not answer. */
+#include <errno.h>
+#include <sys/wait.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -86,4 +89,57 @@ uint32_t GetSystemFirmwareTable(uint32_t provider, uint32_t id, void *buffer, ui
     }
     fclose(f);
     return need;
+}
+
+/* --- FPS overlay and EtwFpsMonitor --- */
+/* A process handle is its id times four; it holds nothing, so CloseHandle has nothing to free. */
+
+#define ERROR_INVALID_PARAMETER 87
+#define STILL_ACTIVE 259
+
+/* Reads /proc/<pid>/stat: 0 if the process is gone, else its state letter; a zombie's exit code
+ * (field 52, since Linux 3.5) goes to *exitCode. */
+static char read_process_state(int pid, uint32_t *exitCode)
+{
+    char path[32], line[2048];
+    snprintf(path, sizeof path, "/proc/%d/stat", pid);
+    FILE *f = fopen(path, "r");
+    if (!f) return 0;
+    size_t n = fread(line, 1, sizeof line - 1, f);
+    fclose(f);
+    line[n] = 0;
+    char *p = strrchr(line, ')');
+    if (!p || p[1] != ' ') return 0;
+    char state = p[2], *save = NULL;
+    int field = 3;
+    for (char *tok = strtok_r(p + 2, " ", &save); tok; tok = strtok_r(NULL, " ", &save), field++) {
+        if (field == 52) {
+            int status = atoi(tok);
+            *exitCode = WIFEXITED(status) ? WEXITSTATUS(status) : WTERMSIG(status);
+        }
+    }
+    return state;
+}
+
+void *OpenProcess(uint32_t desiredAccess, int inheritHandle, uint32_t processId)
+{
+    uint32_t code;
+    if (processId == 0 || !read_process_state((int)processId, &code)) {
+        errno = ERROR_INVALID_PARAMETER;
+        return NULL;
+    }
+    return (void *)((uintptr_t)processId << 2);
+}
+
+int GetExitCodeProcess(void *process, uint32_t *exitCode)
+{
+    uint32_t code = 0;
+    char state = read_process_state((int)((uintptr_t)process >> 2), &code);
+    *exitCode = state && state != 'Z' ? STILL_ACTIVE : code;
+    return 1;
+}
+
+int CloseHandle(void *object)
+{
+    return 1;
 }
