@@ -1,5 +1,8 @@
 namespace FenvaBex {
     static class ApplicationConfiguration {
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern bool SetProcessDPIAware();
+
         /// <summary>
         /// Must run before any window is created, because SetCompatibleTextRenderingDefault throws
         /// once one exists.
@@ -7,7 +10,8 @@ namespace FenvaBex {
         public static void Initialize() {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.SetHighDpiMode(HighDpiMode.SystemAware);
+            // net48 has no SetHighDpiMode: this is its system-aware DPI mode.
+            SetProcessDPIAware();
         }
     }
 }

@@ -191,11 +191,11 @@ namespace FenvaBex
             // or cannot be read.
             string executableName = TryGetProcessName(pid) is var resolved && !string.IsNullOrWhiteSpace(resolved) ? resolved : game.ProcessNameWithoutExtension;
             _monitor.BeginSession(
-                title: game.Name,
+                gameName: game.Name,
                 executableName: game.ExecutableName,
                 processName: executableName,
-                preset: game.SelectedPreset,
-                engine: game.Engine.ToString(),
+                presetName: game.SelectedPreset,
+                engineName: game.Engine.ToString(),
                 pid: pid);
         }
 
@@ -283,7 +283,7 @@ namespace FenvaBex
             _tickCounter++;
             nint hwnd = GetForegroundWindow();
             int fgPid = 0;
-            if (hwnd != nint.Zero)
+            if (hwnd != IntPtr.Zero)
             {
                 GetWindowThreadProcessId(hwnd, out uint pid);
                 // Our own PID is skipped so focusing the overlay in drag mode never retargets the
@@ -390,7 +390,7 @@ namespace FenvaBex
             if (pid <= 0) return false;
             // Limited query rights are enough to read the exit code.
             nint hProc = OpenProcess(PROCESS_QUERY_LIMITED_INFORMATION, false, (uint)pid);
-            if (hProc != nint.Zero)
+            if (hProc != IntPtr.Zero)
             {
                 try
                 {
@@ -421,7 +421,7 @@ namespace FenvaBex
 
         private static bool IsWindowFullscreen(nint hwnd)
         {
-            if (hwnd == nint.Zero || !GetWindowRect(hwnd, out RECT rect)) return false;
+            if (hwnd == IntPtr.Zero || !GetWindowRect(hwnd, out RECT rect)) return false;
             Rectangle screen = Screen.FromHandle(hwnd).Bounds;
             int width = rect.Right - rect.Left;
             int height = rect.Bottom - rect.Top;

@@ -1,4 +1,3 @@
-using FenvaBex.Controllers;
 using FenvaBex.Core;
 using FenvaBex.Properties;
 using System.ComponentModel;

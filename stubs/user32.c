@@ -109,3 +109,8 @@ intptr_t SendMessage(intptr_t hwnd, int msg, int wParam, int lParam)
 {
     return 0;
 }
+
+/* --- Program start --- */
+
+/* SetProcessDPIAware: Windows' plain success answer; X11 does no DPI scaling of its own. */
+int SetProcessDPIAware(void) { return 1; }
