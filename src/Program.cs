@@ -25,7 +25,7 @@ namespace FenvaBex
             Application.Run(new MainFrm());
         }
 
-        private static bool TryRestartAsAdministrator(string[] args)
+        internal static bool TryRestartAsAdministrator(string[] args)
         {
             try
             {

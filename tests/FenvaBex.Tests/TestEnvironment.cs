@@ -18,6 +18,11 @@ internal static class TestEnvironment
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
         Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
+        Environment.SetEnvironmentVariable("XDG_STATE_HOME", Path.Combine(Root, "state"));
+        // Mono keeps HKEY_CURRENT_USER under $HOME/.mono/registry whatever MONO_REGISTRY_PATH says.
+        typeof(Microsoft.Win32.Registry).Assembly.GetType("Microsoft.Win32.KeyHandler")?
+            .GetField("user_store", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?
+            .SetValue(null, Path.Combine(Root, "registry"));
     }
 
     public static string NewFolder(string name)

@@ -1,0 +1,8 @@
+namespace FenvaBex.ProcessManagement;
+
+public static class ImpactProcessAdvisor
+{
+    public sealed class Impact
+    {
+    }
+}

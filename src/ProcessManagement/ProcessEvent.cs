@@ -1,0 +1,5 @@
+namespace FenvaBex.ProcessManagement;
+
+public sealed class ProcessEvent
+{
+}
