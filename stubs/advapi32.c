@@ -3,12 +3,17 @@
  * Present event (id 42) per frame for the process whose id FENVABEX_STUB_FOREGROUND_PID holds, while
  * /proc shows it running, at FENVABEX_STUB_FPS frames per second (default 60), until CloseTrace.
  * Both settings are read on every frame. TimeStamp is left 0, so the reader uses its own clock.
- * Structures match those declared in Helpers/EtwFpsMonitor.cs on x86-64. */
+ * Structures match those declared in Helpers/EtwFpsMonitor.cs on x86-64.
+ * Token privileges follow this machine: root holds them all, other users none. */
+#include <errno.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <time.h>
+#include <unistd.h>
+
+/* --- FPS overlay and EtwFpsMonitor --- */
 
 typedef struct { uint32_t Data1; uint16_t Data2, Data3; uint8_t Data4[8]; } GUID;
 
@@ -154,4 +159,36 @@ uint32_t ProcessTrace(const uint64_t *handleArray, uint32_t handleCount, void *s
         if ((now.tv_sec - next.tv_sec) * 1000000000L + (now.tv_nsec - next.tv_nsec) > period) next = now;
         clock_nanosleep(CLOCK_MONOTONIC, TIMER_ABSTIME, &next, NULL);
     }
+}
+
+/* --- Optimizer --- */
+
+int OpenProcessToken(void *process, uint32_t access, void **token)
+{
+    (void)access;
+    *token = process;
+    errno = 0;
+    return 1;
+}
+
+/* Windows' fixed LUID of the one privilege the program looks up. */
+int LookupPrivilegeValueW(const uint16_t *system, const uint16_t *name, int64_t *luid)
+{
+    static const char known[] = "SeProfileSingleProcessPrivilege";
+    (void)system;
+    for (int i = 0; ; i++) {
+        if (name[i] != (uint16_t)known[i]) { errno = 1313; /* ERROR_NO_SUCH_PRIVILEGE */ return 0; }
+        if (!known[i]) break;
+    }
+    *luid = 13;
+    errno = 0;
+    return 1;
+}
+
+/* Succeeds; the last error says ERROR_NOT_ALL_ASSIGNED when the token (a non-root user) lacks the privilege. */
+int AdjustTokenPrivileges(void *token, int disableAll, void *newState, uint32_t length, void *previous, uint32_t *returned)
+{
+    (void)token; (void)disableAll; (void)newState; (void)length; (void)previous; (void)returned;
+    errno = geteuid() == 0 ? 0 : 1300;
+    return 1;
 }
