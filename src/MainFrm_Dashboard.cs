@@ -368,7 +368,7 @@ public partial class MainFrm
 
         g.HighPriorityIfeo = gameHighPriorityToggle.Checked;
         g.HighPerfGpuBinding = gameGpuBindingToggle.Checked;
-        qosDscpToggle.Checked = g.QosDscpEnabled;
+        g.QosDscpEnabled = qosDscpToggle.Checked;
 
         AppSettings.Save();
         Optimizer.ApplyAllPerGameOptimization(g);
