@@ -912,19 +912,19 @@ namespace FenvaBex
         // ---- Custom Theme-Consistent Dialogs ----
         private string PromptForText(string title, string message, string defaultValue)
         {
-            using var dlg = new FenvaBex.GUI.TextPromptDlg(title, message, defaultValue);
+            using var dlg = new FenvaBex.TextPromptDlg(title, message, defaultValue);
             return dlg.ShowDialog(this) == DialogResult.OK ? dlg.InputText : null;
         }
 
         private FenvaBex.Core.GameProfilePack ShowInstalledPackPickerDialog()
         {
-            using var dlg = new FenvaBex.GUI.InstalledPackPickerDlg(FenvaBex.Core.JsonProfilePackManager.Packs);
+            using var dlg = new FenvaBex.InstalledPackPickerDlg(FenvaBex.Core.JsonProfilePackManager.Packs);
             return dlg.ShowDialog(this) == DialogResult.OK ? dlg.SelectedPack : null;
         }
 
         private Dictionary<string, string> ShowKeyPickerDialog(Dictionary<string, string> parsed, string fileName)
         {
-            using var dlg = new FenvaBex.GUI.KeyPickerDlg(parsed, fileName, cmbScope.Text);
+            using var dlg = new FenvaBex.KeyPickerDlg(parsed, fileName, cmbScope.Text);
             return dlg.ShowDialog(this) == DialogResult.OK ? dlg.SelectedEntries : null;
         }
 

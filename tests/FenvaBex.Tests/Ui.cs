@@ -1,0 +1,85 @@
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+
+namespace FenvaBex.Tests;
+
+/// <summary>
+/// Runs WinForms code on its own STA thread and stands in for the user: clicks and keys go through
+/// the controls' own message handling, and the modal windows the code opens are answered in turn.
+/// </summary>
+internal static class Ui
+{
+    private static readonly MethodInfo WndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance)!;
+
+    public static void Run(Action body)
+    {
+        Exception? error = null;
+        var thread = new Thread(() => { try { body(); } catch (Exception ex) { error = ex; } });
+        thread.SetApartmentState(ApartmentState.STA);
+        thread.Start();
+        thread.Join();
+        if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
+    }
+
+    /// <summary>
+    /// Shows the form modally and runs the script once it is on screen; each window that opens
+    /// meanwhile goes to the next of the modals. The form is closed afterwards if still open.
+    /// </summary>
+    public static DialogResult Show(Form form, Action script, params Action<Form>[] modals)
+    {
+        var pending = new Queue<Action<Form>>(modals);
+        var seen = new HashSet<Form>(Application.OpenForms.Cast<Form>()) { form };
+        using var timer = new System.Windows.Forms.Timer { Interval = 50 };
+        timer.Tick += (_, _) =>
+        {
+            foreach (var f in Application.OpenForms.Cast<Form>().ToList())
+                if (f.Visible && seen.Add(f)) pending.Dequeue()(f);
+        };
+        Exception? error = null;
+        form.Shown += (_, _) =>
+        {
+            timer.Start();
+            try { script(); } catch (Exception ex) { error = ex; }
+            timer.Stop();
+            if (form.Visible) form.Close();
+        };
+        var result = form.ShowDialog();
+        if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
+        Assert.Empty(pending);
+        return result;
+    }
+
+    public static T Field<T>(object owner, string name) =>
+        (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(owner);
+
+    public static IEnumerable<Control> All(Control root) =>
+        root.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+
+    public static Action<Form> Press(string text) =>
+        f => All(f).OfType<Button>().Single(b => b.Text.Replace("&", "") == text).PerformClick();
+
+    /// <summary>Answers Mono's open or save file dialog with the given path.</summary>
+    public static Action<Form> PickFile(string path) => f =>
+    {
+        All(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+        All(f).OfType<Button>().First(b => b.Text.Replace("&", "") is "Open" or "Save").PerformClick();
+    };
+
+    public static void Click(Control control, Point? at = null)
+    {
+        var p = at ?? new Point(control.Width / 2, control.Height / 2);
+        Send(control, 0x201, 1, (p.Y << 16) | p.X); // WM_LBUTTONDOWN
+        Send(control, 0x202, 0, (p.Y << 16) | p.X); // WM_LBUTTONUP
+    }
+
+    /// <summary>Focuses the control and types the text into whatever then holds the focus.</summary>
+    public static void Type(Control control, string text)
+    {
+        control.Focus();
+        var target = control.Focused ? control : All(control).First(c => c.Focused);
+        foreach (char ch in text) Send(target, 0x102, ch, 1); // WM_CHAR
+    }
+
+    private static void Send(Control c, int msg, int wParam, int lParam) =>
+        WndProc.Invoke(c, new object[] { Message.Create(c.Handle, msg, (IntPtr)wParam, (IntPtr)lParam) });
+}
