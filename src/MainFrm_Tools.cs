@@ -55,12 +55,14 @@ public partial class MainFrm
     private void saveAdvancedCfgBtn_Click(object sender, EventArgs e)
     {
         var s = AppSettings.Current;
+        bool hadFso = s.DisableFSO, hadGameMode = s.GameModeAndDisableDvr;
         s.PCoresOnly = pCoresToggle.Checked;
         s.AutoPowerPlan = autoPowerPlanToggle.Checked;
         s.GameModeAndDisableDvr = gameModeDvrToggle.Checked;
         s.DisableFSO = disabledFSO.Checked;
         s.ThrottleBackgroundApps = throttleAppsToggle.Checked;
-        s.AutoFlushEnabled = autoFlushChk.Checked;
+        // Unelevated, the toggle shows off whatever is stored (see MainFrm_Load): the stored value stays.
+        s.AutoFlushEnabled = autoFlushChk.Checked || (s.AutoFlushEnabled && !Optimizer.IsAdministrator());
         s.SmartFlushEnabled = smartFlushToggle.Checked;
         s.SmartFlushThresholdGB = (int)smartFlushThreshold.Value;
         s.AutoFlushInterval = (int)autoFlushinterval.Value;
@@ -70,8 +72,11 @@ public partial class MainFrm
 
         try
         {
-            Optimizer.ApplyFSOState(s.DisableFSO);
-            Optimizer.ApplyGameModeAndDvr(s.GameModeAndDisableDvr);
+            // A tweak left off is not written, so saving the Auto-Flush page does not turn Game Mode off.
+            if (s.DisableFSO || hadFso)
+                Optimizer.ApplyFSOState(s.DisableFSO);
+            if (s.GameModeAndDisableDvr || hadGameMode)
+                Optimizer.ApplyGameModeAndDvr(s.GameModeAndDisableDvr);
             Optimizer.SyncAutoOptimizer();
             if (Optimizer.IsAdministrator())
                 Optimizer.InitializeAutoFlushTimer();

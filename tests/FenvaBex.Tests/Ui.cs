@@ -14,7 +14,15 @@ internal static class Ui
     public static void Run(Action body)
     {
         Exception? error = null;
-        var thread = new Thread(() => { try { body(); } catch (Exception ex) { error = ex; } });
+        var thread = new Thread(() =>
+        {
+            // Mono posts every await continuation to one static control, made on the first UI thread
+            // (long gone in a later test): each test thread gets its own.
+            var marshal = new Control();
+            marshal.CreateControl();
+            typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, marshal);
+            try { body(); } catch (Exception ex) { error = ex; }
+        });
         thread.SetApartmentState(ApartmentState.STA);
         thread.Start();
         thread.Join();
