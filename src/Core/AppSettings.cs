@@ -55,7 +55,7 @@ public sealed class AppSettings
 
     public bool SmartFlushEnabled { get; set; }
 
-    public int SmartFlushThresholdGB { get; set; } = 4;
+    public int SmartFlushThresholdGB { get; set; } = 2;
 
     public int AutoFlushInterval { get; set; } = 30;
 
@@ -67,7 +67,7 @@ public sealed class AppSettings
 
     public bool DisableDeliveryOptimization { get; set; }
 
-    public string LastPingServer { get; set; } = string.Empty;
+    public string LastPingServer { get; set; } = "1.1.1.1";
 
     public bool FpsOverlayEnabled { get; set; }
 
