@@ -6,6 +6,8 @@ namespace FenvaBex.GUI;
 /// <summary>
 /// Dark drop-down list. It is owner-drawn, so it paints both its list rows and the closed box,
 /// each through GetItemText so items of any type (for example GameProfile) show their text.
+/// The system draws the box's border, drop-down button and (disabled) inner ring in light control
+/// colours; after each paint they are drawn over in the theme's, so the box shows on a dark card.
 /// </summary>
 public class ROComboBox : ComboBox {
     public ROComboBox() {
@@ -15,6 +17,25 @@ public class ROComboBox : ComboBox {
         BackColor = ROPalette.SurfaceCard;
         ForeColor = ROPalette.TextPrimary;
         ItemHeight = 24;
+    }
+
+    protected override void WndProc(ref Message m) {
+        base.WndProc(ref m);
+        if (m.Msg != 0x000F) // WM_PAINT
+            return;
+        using var g = CreateGraphics();
+        var button = new Rectangle(Width - 21, 1, 20, Height - 2);
+        using (var fill = new SolidBrush(BackColor))
+            g.FillRectangle(fill, button);
+        using (var ring = new Pen(BackColor)) {
+            g.DrawRectangle(ring, 1, 1, Width - 3, Height - 3);
+            g.DrawRectangle(ring, 2, 2, Width - 5, Height - 5);
+        }
+        using (var border = new Pen(Focused || DroppedDown ? ROPalette.BorderFocus : ROPalette.BorderSubtle))
+            g.DrawRectangle(border, 0, 0, Width - 1, Height - 1);
+        int cx = button.Left + button.Width / 2, cy = Height / 2;
+        using var arrow = new SolidBrush(Enabled ? ROPalette.TextSecondary : ROPalette.TextMuted);
+        g.FillPolygon(arrow, new[] { new Point(cx - 4, cy - 2), new Point(cx + 5, cy - 2), new Point(cx, cy + 3) });
     }
 
     protected override void OnDrawItem(DrawItemEventArgs e) {

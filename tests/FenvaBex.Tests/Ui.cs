@@ -4,20 +4,34 @@ using System.Runtime.ExceptionServices;
 namespace FenvaBex.Tests;
 
 /// <summary>
-/// Runs WinForms code on its own STA thread and stands in for the user: clicks and keys go through
+/// Runs WinForms code on one STA thread and stands in for the user: clicks and keys go through
 /// the controls' own message handling, and the modal windows the code opens are answered in turn.
 /// </summary>
 internal static class Ui
 {
     private static readonly MethodInfo WndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance)!;
 
+    /// <summary>
+    /// One UI thread for the whole run, as in the program: Mono's WindowsFormsSynchronizationContext
+    /// posts every await continuation to the thread that first used it.
+    /// </summary>
+    private static readonly System.Collections.Concurrent.BlockingCollection<Action> Work = StartUiThread();
+
+    private static System.Collections.Concurrent.BlockingCollection<Action> StartUiThread()
+    {
+        var work = new System.Collections.Concurrent.BlockingCollection<Action>();
+        var thread = new Thread(() => { foreach (var action in work.GetConsumingEnumerable()) action(); }) { IsBackground = true };
+        thread.SetApartmentState(ApartmentState.STA);
+        thread.Start();
+        return work;
+    }
+
     public static void Run(Action body)
     {
         Exception? error = null;
-        var thread = new Thread(() => { try { body(); } catch (Exception ex) { error = ex; } });
-        thread.SetApartmentState(ApartmentState.STA);
-        thread.Start();
-        thread.Join();
+        using var done = new ManualResetEventSlim();
+        Work.Add(() => { try { body(); } catch (Exception ex) { error = ex; } finally { done.Set(); } });
+        done.Wait();
         if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
     }
 
@@ -36,8 +50,12 @@ internal static class Ui
                 if (f.Visible && seen.Add(f)) pending.Dequeue()(f);
         };
         Exception? error = null;
+        bool started = false;
+        // Mono raises Shown again each time a hidden form is shown again (e.g. back from the tray).
         form.Shown += (_, _) =>
         {
+            if (started) return;
+            started = true;
             timer.Start();
             try { script(); } catch (Exception ex) { error = ex; }
             timer.Stop();
@@ -65,11 +83,27 @@ internal static class Ui
         All(f).OfType<Button>().First(b => b.Text.Replace("&", "") is "Open" or "Save").PerformClick();
     };
 
+    /// <summary>Answers Mono's folder browser with the given folder, as if picked in its tree.</summary>
+    public static Action<Form> PickFolder(string path) => f =>
+    {
+        var owner = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(f);
+        ((FolderBrowserDialog)owner).SelectedPath = path;
+        Press("OK")(f);
+    };
+
     public static void Click(Control control, Point? at = null)
     {
         var p = at ?? new Point(control.Width / 2, control.Height / 2);
         Send(control, 0x201, 1, (p.Y << 16) | p.X); // WM_LBUTTONDOWN
         Send(control, 0x202, 0, (p.Y << 16) | p.X); // WM_LBUTTONUP
+    }
+
+    /// <summary>Presses the left button at one point, moves to the other and releases it there.</summary>
+    public static void Drag(Control control, Point from, Point to)
+    {
+        Send(control, 0x201, 1, (from.Y << 16) | from.X); // WM_LBUTTONDOWN
+        Send(control, 0x200, 1, (to.Y << 16) | to.X);     // WM_MOUSEMOVE, left button held
+        Send(control, 0x202, 0, (to.Y << 16) | to.X);     // WM_LBUTTONUP
     }
 
     /// <summary>Focuses the control and types the text into whatever then holds the focus.</summary>
