@@ -83,7 +83,8 @@ public class MainFrmDashboardTests
             Assert.Equal("HalfBox", frm.ActiveGame!.Name);
         }, Answer("OK", said), Ui.PickFile(manual), Ui.Press("Yes"));
 
-        Assert.Matches(@"^Scan complete! Found \d+ installed games \(1 newly added", said[0]);
+        Assert.Matches(@"^Scan complete! Found \d+ installed games \(\d+ newly added to library\)\.\n\nDetected by launcher:\n(• \w+: \d+\n?)+$", said[0]);
+        Assert.Contains("• Steam: ", said[0]);
     }
 
     [Fact]
