@@ -208,6 +208,8 @@ public partial class MainFrm
         AppSettings.Current.FpsOverlayCustomY = y;
         AppSettings.Current.FpsOverlayPosition = "Custom";
         AppSettings.Save();
+        // The overlay keeps this place when it is re-laid out (1% low on or off).
+        _fpsOverlay?.ApplyPosition("Custom", x, y);
 
         _isLoadingUi = true;
         try
