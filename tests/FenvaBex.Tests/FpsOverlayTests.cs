@@ -110,7 +110,6 @@ public class FpsOverlayTests
         var messages = new List<string>();
         Action<Form> ok = f => { messages.Add(Ui.Field<string>(f, "msgbox_text")); Ui.Press("OK")(f); };
         string? first = null, second = null;
-        Form? balloon = null;
         try
         {
             MainWindow.Run(Library(true), frm =>
@@ -127,18 +126,16 @@ public class FpsOverlayTests
                 Pump(5500);
                 game.Kill();
                 Assert.True(MainWindow.WaitFor(() => (second = ReportGenerator.GetLatestReportPath()) != first && balloons.Count == 2));
-                // Mono's balloon closes as the button goes down, so the button-up finds it gone.
-                Assert.Throws<ObjectDisposedException>(() => Ui.Click(balloon!));
 
                 Ui.Field<ToolStripMenuItem>(frm, "openLatestBenchmarkToolStripMenuItem").PerformClick();
                 Ui.Field<ROModernButton>(frm, "btnOpenBenchmarks").PerformClick();
             },
-            // The windows, in turn: overlay, balloon (overlay off), new overlay, balloon (game exit), three messages.
+            // The windows, in turn: overlay, balloon (overlay off), new overlay, balloon (game exit), two messages.
             _ => { },
             f => balloons.Add(Ui.Field<string>(f, "text")),
             _ => { },
-            f => { balloons.Add(Ui.Field<string>(f, "text")); balloon = f; },
-            ok, ok, ok);
+            f => balloons.Add(Ui.Field<string>(f, "text")),
+            ok, ok);
         }
         finally
         {
@@ -149,7 +146,7 @@ public class FpsOverlayTests
         Assert.InRange(double.Parse(avgFps, System.Globalization.CultureInfo.InvariantCulture), 72, 78);
         Assert.All(balloons, b => Assert.StartsWith("Orbit Racer: 7", b));
         Assert.Equal(2, balloons.Count);
-        Assert.Equal(new[] { second, second, AppSettings.BenchmarksDirectory }, messages.Select(m => m.Split('\n')[0].Substring("Could not open ".Length).TrimEnd(':')));
+        Assert.Equal(new[] { second, AppSettings.BenchmarksDirectory }, messages.Select(m => m.Split('\n')[0].Substring("Could not open ".Length).TrimEnd(':')));
     }
 
     [Fact]

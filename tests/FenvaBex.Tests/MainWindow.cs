@@ -17,6 +17,7 @@ internal static class MainWindow
         AppSettings.Load();
         AppSettings.Current.UpdateFeedUrl = "http://127.0.0.1:9/releases/latest";
         AppSettings.Current.LastPingServer = "127.0.0.1";
+        AppSettings.Current.FpsOverlayEnabled = false;
         seed?.Invoke(AppSettings.Current);
         AppSettings.Save();
         Optimizer.RestoreAllRuntimeStates();
