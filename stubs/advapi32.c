@@ -10,6 +10,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include "process.h"
 #include <time.h>
 #include <unistd.h>
 
@@ -71,19 +72,6 @@ static int env_int(const char *name, int fallback)
     return n > 0 ? n : fallback;
 }
 
-/* True while /proc shows the process and it has not exited (a zombie has). */
-static int process_running(int pid)
-{
-    char path[32], line[512];
-    snprintf(path, sizeof path, "/proc/%d/stat", pid);
-    FILE *f = fopen(path, "r");
-    if (!f) return 0;
-    size_t n = fread(line, 1, sizeof line - 1, f);
-    fclose(f);
-    line[n] = 0;
-    char *end = strrchr(line, ')');
-    return end && end[1] == ' ' && end[2] != 'Z';
-}
 
 static int trace_slot(uint64_t handle)
 {

@@ -4,6 +4,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include "process.h"
 
 /* --- HardwareDetector --- */
 
@@ -38,19 +39,6 @@ typedef struct { int32_t Left, Top, Right, Bottom; } RECT;
 
 static struct { intptr_t hwnd; int index; int32_t value; } window_longs[32];
 static int window_long_count;
-
-static int process_running(int pid)
-{
-    char path[32], line[512];
-    snprintf(path, sizeof path, "/proc/%d/stat", pid);
-    FILE *f = fopen(path, "r");
-    if (!f) return 0;
-    size_t n = fread(line, 1, sizeof line - 1, f);
-    fclose(f);
-    line[n] = 0;
-    char *end = strrchr(line, ')');
-    return end && end[1] == ' ' && end[2] != 'Z';
-}
 
 intptr_t GetForegroundWindow(void)
 {

@@ -15,6 +15,17 @@ public abstract class ThemeModule : ContainerControl {
     internal static Graphics G;
 
     /// <summary>
+    /// Fills a control-sized rounded card and draws its one-pixel border.
+    /// </summary>
+    public static void DrawRoundedCard(Graphics g, Size size, int radius, Color fill, Color border) {
+        using var path = GetResponsiveRoundedPath(new Rectangle(0, 0, size.Width - 1, size.Height - 1), radius);
+        using var brush = new SolidBrush(fill);
+        using var pen = new Pen(border);
+        g.FillPath(brush, path);
+        g.DrawPath(pen, path);
+    }
+
+    /// <summary>
     /// Returns a dynamically sized, responsive GraphicsPath that emits a rounded rectangle 
     /// clipped precisely to fit the given bounds without hard-coded float dimension limits.
     /// </summary>

@@ -132,9 +132,9 @@ public class FpsOverlayTests
             },
             // The windows, in turn: overlay, balloon (overlay off), new overlay, balloon (game exit), two messages.
             _ => { },
-            f => balloons.Add(Ui.Field<string>(f, "text")),
+            f => { balloons.Add(Ui.Field<string>(f, "text")); f.Close(); },
             _ => { },
-            f => balloons.Add(Ui.Field<string>(f, "text")),
+            f => { balloons.Add(Ui.Field<string>(f, "text")); f.Close(); },
             ok, ok);
         }
         finally

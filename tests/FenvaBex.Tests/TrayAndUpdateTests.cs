@@ -61,7 +61,7 @@ public class TrayAndUpdateTests
         TrayHandler.LaunchGame(null);
 
         // Shown as the program shows it, not modally: a modal window ends when it is hidden to the tray.
-        Ui.Run(() =>
+        Ui.RunAlone(() =>
         {
             AppSettings.Load();
             (AppSettings.Current.UpdateFeedUrl, AppSettings.Current.Games, AppSettings.Current.ActiveGameId) = ("http://127.0.0.1:9/", new() { game }, game.Id);

@@ -36,6 +36,29 @@ internal static class Ui
     }
 
     /// <summary>
+    /// Runs on an STA thread of its own, for a test whose window ends its message loop with
+    /// Application.Exit: under Mono that leaves the thread's timers dead for later windows. Await
+    /// continuations go to this thread meanwhile (Mono keeps one static marshalling control).
+    /// </summary>
+    public static void RunAlone(Action body)
+    {
+        var invokeControl = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static)!;
+        object? shared = invokeControl.GetValue(null);
+        Exception? error = null;
+        var thread = new Thread(() =>
+        {
+            var marshal = new Control();
+            marshal.CreateControl();
+            invokeControl.SetValue(null, marshal);
+            try { body(); } catch (Exception ex) { error = ex; } finally { invokeControl.SetValue(null, shared); }
+        });
+        thread.SetApartmentState(ApartmentState.STA);
+        thread.Start();
+        thread.Join();
+        if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
+    }
+
+    /// <summary>
     /// Shows the form modally and runs the script once it is on screen; each window that opens
     /// meanwhile goes to the next of the modals. The form is closed afterwards if still open.
     /// </summary>
@@ -43,13 +66,18 @@ internal static class Ui
     {
         var pending = new Queue<Action<Form>>(modals);
         var seen = new HashSet<Form>(Application.OpenForms.Cast<Form>()) { form };
+        Exception? error = null;
         using var timer = new System.Windows.Forms.Timer { Interval = 50 };
         timer.Tick += (_, _) =>
         {
             foreach (var f in Application.OpenForms.Cast<Form>().ToList())
-                if (f.Visible && seen.Add(f)) pending.Dequeue()(f);
+            {
+                if (!f.Visible || !seen.Add(f)) continue;
+                // A window nobody expected, or an answer that throws, fails the test instead of hanging it.
+                try { (pending.Count > 0 ? pending.Dequeue() : _ => throw new InvalidOperationException("Unexpected window: " + f.Text))(f); }
+                catch (Exception ex) { error ??= ex; f.Close(); }
+            }
         };
-        Exception? error = null;
         bool started = false;
         // Mono raises Shown again each time a hidden form is shown again (e.g. back from the tray).
         form.Shown += (_, _) =>
@@ -57,7 +85,7 @@ internal static class Ui
             if (started) return;
             started = true;
             timer.Start();
-            try { script(); } catch (Exception ex) { error = ex; }
+            try { script(); } catch (Exception ex) { error ??= ex; }
             timer.Stop();
             if (form.Visible) form.Close();
         };
