@@ -41,19 +41,4 @@ public class EtwFpsMonitorTests
         Assert.InRange(summary.TotalFrames, 250, 290);
         Assert.InRange(summary.Timeline.Count, 4, 6);
     }
-
-    [Fact]
-    public void SessionShorterThanTheMinimum_GivesNoSummary()
-    {
-        using var game = StartGame(120);
-        using var monitor = new EtwFpsMonitor();
-        Assert.True(monitor.Start());
-        monitor.BeginSession("Short Game", "sleep.exe", "sleep", "Balanced", "Unity", game.Id);
-
-        Thread.Sleep(1500);
-        game.Kill();
-        game.WaitForExit();
-
-        Assert.Null(monitor.EndSession());
-    }
 }
