@@ -69,6 +69,24 @@ public static class HardwareDetector
     }
 
     /// <summary>
+    /// Free physical memory now (Windows counts the standby list as available); -1 when unreadable.
+    /// </summary>
+    public static double GetAvailableMemoryInGB()
+    {
+        try
+        {
+            var status = new MEMORYSTATUSEX { dwLength = (uint)Marshal.SizeOf<MEMORYSTATUSEX>() };
+            if (GlobalMemoryStatusEx(ref status))
+                return status.ullAvailPhys / BytesPerGB;
+        }
+        catch (Exception ex)
+        {
+            ExceptionHandler.LogError(ex);
+        }
+        return -1;
+    }
+
+    /// <summary>
     /// Display refresh rate, RAM XMP/DOCP/EXPO speed and channels, Power Saver plan, and system drive free
     /// space. Each check stands alone: one that fails is logged and the others still run.
     /// </summary>
