@@ -404,7 +404,7 @@ namespace FenvaBex
                 // still exists on disk.
                 if (!string.IsNullOrWhiteSpace(_lastSavedReportPath) && System.IO.File.Exists(_lastSavedReportPath))
                 {
-                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(_lastSavedReportPath) { UseShellExecute = true });
+                    OpenInShell(_lastSavedReportPath);
                 }
             };
 

@@ -429,9 +429,9 @@ public partial class MainFrm
             }
 
             int count = 0;
-            // Only .ini and .cfg files are copied back, and they overwrite same-named files in the
-            // config directory.
-            foreach (var file in Directory.GetFiles(fbd.SelectedPath, "*.*").Where(f => f.EndsWith(".ini", StringComparison.OrdinalIgnoreCase) || f.EndsWith(".cfg", StringComparison.OrdinalIgnoreCase)))
+            // The .ini, .cfg, .json and .config files that a backup saves are copied back, and they
+            // overwrite same-named files in the config directory.
+            foreach (var file in Directory.GetFiles(fbd.SelectedPath, "*.*").Where(f => f.EndsWith(".ini", StringComparison.OrdinalIgnoreCase) || f.EndsWith(".cfg", StringComparison.OrdinalIgnoreCase) || f.EndsWith(".json", StringComparison.OrdinalIgnoreCase) || f.EndsWith(".config", StringComparison.OrdinalIgnoreCase)))
             {
                 File.Copy(file, Path.Combine(g.ConfigDirectory, Path.GetFileName(file)), true);
                 count++;
@@ -445,7 +445,7 @@ public partial class MainFrm
     {
         // Creates the folder first so the shell has something to open on first use.
         Directory.CreateDirectory(AppSettings.PacksDirectory);
-        Process.Start(new ProcessStartInfo(AppSettings.PacksDirectory) { UseShellExecute = true });
+        OpenInShell(AppSettings.PacksDirectory);
     }
 
     private void btnGameAutoOptimizes_Click(object sender, EventArgs e)

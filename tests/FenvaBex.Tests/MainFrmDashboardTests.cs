@@ -1,4 +1,3 @@
-using System.ComponentModel;
 using System.Diagnostics;
 using FenvaBex.Core;
 using FenvaBex.GUI;
@@ -223,6 +222,8 @@ public class MainFrmDashboardTests
         var game = SourceGame(out string cfg);
         string file = Path.Combine(cfg, "config.cfg");
         File.WriteAllText(file, "sensitivity 2");
+        string json = Path.Combine(cfg, "video.json");
+        File.WriteAllText(json, "{\"fps\":60}");
         string backups = TestEnvironment.NewFolder("backups");
         var said = new List<string>();
 
@@ -231,14 +232,16 @@ public class MainFrmDashboardTests
             OpenProfiles(frm);
             Ui.Field<ROModernButton>(frm, "saveBackupBtn").PerformClick();
             File.WriteAllText(file, "sensitivity 9");
+            File.WriteAllText(json, "{\"fps\":30}");
             Ui.Field<ROModernButton>(frm, "restoreBackupBtn").PerformClick();
         }, Answer("OK", said), f => Ui.PickFolder(Directory.GetDirectories(backups).Single())(f), Answer("OK", said));
 
         string backup = Assert.Single(Directory.GetDirectories(backups));
         Assert.StartsWith("HalfBox-", Path.GetFileName(backup));
-        Assert.Equal($"Backed up 1 config file(s) to:\n{backup}", said[0]);
-        Assert.Equal("Restored 1 config file(s) for HalfBox.", said[1]);
+        Assert.Equal($"Backed up 2 config file(s) to:\n{backup}", said[0]);
+        Assert.Equal("Restored 2 config file(s) for HalfBox.", said[1]);
         Assert.Equal("sensitivity 2", File.ReadAllText(file));
+        Assert.Equal("{\"fps\":60}", File.ReadAllText(json));
     }
 
     [Fact]
@@ -274,14 +277,14 @@ public class MainFrmDashboardTests
         MainWindow.Run(Library(SourceGame(out _)), frm =>
         {
             OpenProfiles(frm);
-            // The shell open throws under Mono, and the handler does not catch it.
-            Assert.Throws<Win32Exception>(() => Ui.Field<ROModernButton>(frm, "btnOpenPacksFolder").PerformClick());
+            // The shell open fails under Mono; the handler shows the error and the program goes on.
+            Ui.Field<ROModernButton>(frm, "btnOpenPacksFolder").PerformClick();
             Assert.True(Directory.Exists(packs));
 
             Ui.Field<ROModernButton>(frm, "btnPackBuilder").PerformClick();
             Assert.Equal("HalfBox - JSON Pack (HalfBox)", Ui.Field<ROGroupBox>(frm, "grpProfiles").SubTitle);
             Assert.Equal("Balanced", Ui.Field<ROActionCard>(frm, "cardProfBalanced").Title);
-        }, builder => builder.BeginInvoke(new Action(() =>
+        }, Answer("OK", said), builder => builder.BeginInvoke(new Action(() =>
         {
             Ui.Field<ROTextBox>(builder, "txtKey").Text = "fps_max";
             Ui.Field<ROTextBox>(builder, "txtValue").Text = "240";
@@ -290,6 +293,7 @@ public class MainFrmDashboardTests
             builder.Close();
         })), Answer("OK", said));
 
-        Assert.StartsWith("Saved 'HalfBox' pack to FenvaBex!", said[0]);
+        Assert.StartsWith("Could not open " + packs + ":", said[0]);
+        Assert.StartsWith("Saved 'HalfBox' pack to FenvaBex!", said[1]);
     }
 }
