@@ -168,13 +168,9 @@ public static class UnrealEngineModule
         settings["r.Fog"] = isVolumetricFogAllowed ? "1" : "0";
         settings["r.VolumetricFog"] = (enableFog && (preset == "Recommended (Optimized)" || preset == "Ultra (Maximum Visuals)")) ? "1" : "0";
 
-        // With Lumen enabled these keys are not written, so any values already in the file are
-        // kept.
-        if (!enableLumen)
-        {
-            settings["r.Lumen.DiffuseIndirect.Allow"] = "0";
-            settings["r.Lumen.Reflections.Allow"] = "0";
-        }
+        // These keys follow the Lumen toggle, so turning it on again lifts what an earlier apply set.
+        settings["r.Lumen.DiffuseIndirect.Allow"] = enableLumen ? "1" : "0";
+        settings["r.Lumen.Reflections.Allow"] = enableLumen ? "1" : "0";
 
         return settings;
     }

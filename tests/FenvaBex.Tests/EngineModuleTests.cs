@@ -14,11 +14,16 @@ public class EngineModuleTests
     {
         string cfg = TestEnvironment.NewFolder("ue-config");
         File.WriteAllText(Path.Combine(cfg, "GameUserSettings.ini"), "[/Script/Foo.FooGameUserSettings]\nbUseVSync=True\n");
-        var game = new GameProfile { Engine = GameEngineType.UnrealEngine, ExecutableName = "Foo-Win64-Shipping.exe", ConfigDirectory = cfg, FpsLimit = 144, ScreenMode = 1 };
+        var game = new GameProfile { Engine = GameEngineType.UnrealEngine, ExecutableName = "Foo-Win64-Shipping.exe", ConfigDirectory = cfg, FpsLimit = 144, ScreenMode = 1, EnableLumen = false };
 
+        Optimizer.ApplyGameConfigPreset(game);
+        Assert.Equal("0", JsonProfilePackManager.ParseConfigFile(Path.Combine(cfg, "Engine.ini"), "Ini", "SystemSettings")["r.Lumen.Reflections.Allow"]);
+        game.EnableLumen = true;
         Optimizer.ApplyGameConfigPreset(game);
 
         string engine = File.ReadAllText(Path.Combine(cfg, "Engine.ini"));
+        var system = JsonProfilePackManager.ParseConfigFile(Path.Combine(cfg, "Engine.ini"), "Ini", "SystemSettings");
+        Assert.Equal(("1", "1"), (system["r.Lumen.DiffuseIndirect.Allow"], system["r.Lumen.Reflections.Allow"]));
         Assert.Contains("[SystemSettings]", engine);
         Assert.Contains("r.Streaming.PoolSize=" + UnrealEngineModule.CalculateTexturePoolSizeMb(HardwareDetector.GetGpuVramInGB()), engine);
         var user = JsonProfilePackManager.ParseConfigFile(Path.Combine(cfg, "GameUserSettings.ini"), "Ini", "/Script/Foo.FooGameUserSettings");
