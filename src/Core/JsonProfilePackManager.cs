@@ -500,8 +500,9 @@ namespace FenvaBex.Core
 
         /// <summary>
         /// The backup is made only when none exists, so it holds the file as it was before the
-        /// first apply. A file that fails to parse, or whose root is not an object, is replaced by
-        /// a new object; only the backup keeps its old content.
+        /// first apply. A file whose root is not an object is replaced by a new object, and so is
+        /// one that fails to parse when its backup was just made; only the backup keeps its old
+        /// content. With an earlier backup, the parse error is thrown and the file is left as it is.
         /// </summary>
         private static void ApplyJsonConfig(string filePath, Dictionary<string, string> updates)
         {
@@ -509,7 +510,8 @@ namespace FenvaBex.Core
             if (File.Exists(filePath))
             {
                 string backupPath = filePath + ".universal.bak";
-                if (!File.Exists(backupPath))
+                bool backupIsNew = !File.Exists(backupPath);
+                if (backupIsNew)
                 {
                     File.Copy(filePath, backupPath, false);
                 }
@@ -518,7 +520,7 @@ namespace FenvaBex.Core
                 {
                     rootObject = (JsonNode.Parse(File.ReadAllText(filePath)) as JsonObject) ?? new JsonObject();
                 }
-                catch
+                catch when (backupIsNew)
                 {
                     rootObject = new JsonObject();
                 }

@@ -59,4 +59,25 @@ public class PackTests
         Assert.Contains("Volume=80", ini);
         Assert.Contains("Keep=1", ini);
     }
+
+    [Fact]
+    public void ApplyPack_Json_MergesKeys_AndLeavesAnUnreadableFileAloneOnceABackupExists()
+    {
+        string dir = TestEnvironment.NewFolder("json");
+        string file = Path.Combine(dir, "settings.json");
+        File.WriteAllText(file, "{\"graphics\":{\"fps\":30},\"audio\":{\"volume\":80}}");
+        var pack = new GameProfilePack { PackId = "jsontest", ConfigFormat = "Json", RelativeConfigPath = "settings.json", UniversalSettings = { ["graphics.fps"] = "144" } };
+        var game = new GameProfile { InstallDirectory = dir };
+
+        JsonProfilePackManager.ApplyPack(game, pack);
+        var cfg = JsonProfilePackManager.ParseConfigFile(file, "Json", "");
+        Assert.Equal("144", cfg["graphics.fps"]);
+        Assert.Equal("80", cfg["audio.volume"]);
+
+        // The game has since written a file that does not parse; the backup holds the first one.
+        string unreadable = "{\"audio\":{\"volume\":35},}";
+        File.WriteAllText(file, unreadable);
+        Assert.ThrowsAny<System.Text.Json.JsonException>(() => JsonProfilePackManager.ApplyPack(game, pack));
+        Assert.Equal(unreadable, File.ReadAllText(file));
+    }
 }
