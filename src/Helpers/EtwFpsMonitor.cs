@@ -40,6 +40,7 @@ public sealed class EtwFpsMonitor : IDisposable
     private const uint EVENT_CONTROL_CODE_ENABLE_PROVIDER = 0x00000001;
     private const uint PROCESS_TRACE_MODE_REAL_TIME = 0x00000100;
     private const uint PROCESS_TRACE_MODE_EVENT_RECORD = 0x10000000;
+    private const uint PROCESS_TRACE_MODE_RAW_TIMESTAMP = 0x00001000;
     private const byte TRACE_LEVEL_INFORMATION = 4;
     /// <summary>
     /// Upper bound on stored session frame times, which limits memory for very long recordings.
@@ -409,10 +410,12 @@ public sealed class EtwFpsMonitor : IDisposable
             // only a function pointer to it, and a collected delegate would crash the callback
             // thread.
             _callbackPin = OnEventRecord;
+            // Raw timestamps stay in the performance-counter units that ClientContext 1 asks for,
+            // the units of Stopwatch, instead of being converted to system time.
             var logFile = new EVENT_TRACE_LOGFILEW
             {
                 LoggerName = SessionName,
-                ProcessTraceMode = PROCESS_TRACE_MODE_REAL_TIME | PROCESS_TRACE_MODE_EVENT_RECORD,
+                ProcessTraceMode = PROCESS_TRACE_MODE_REAL_TIME | PROCESS_TRACE_MODE_EVENT_RECORD | PROCESS_TRACE_MODE_RAW_TIMESTAMP,
                 EventRecordCallback = _callbackPin
             };
 
