@@ -169,6 +169,7 @@ namespace FenvaBex
         {
             _refreshTimer.Stop();
             _monitor.Stop();
+            _etwStarted = false;
             SetDragMode(false);
             if (Visible) Hide();
         }
