@@ -653,7 +653,7 @@ namespace FenvaBex
             newName = newName.Trim();
             if (newName.Equals(oldName, StringComparison.Ordinal)) return;
             if (newName.Equals(UniversalScopeLabel, StringComparison.OrdinalIgnoreCase) ||
-                _pack.Presets.Keys.Any(k => k.Equals(newName, StringComparison.OrdinalIgnoreCase)))
+                _pack.Presets.Keys.Any(k => !k.Equals(oldName, StringComparison.Ordinal) && k.Equals(newName, StringComparison.OrdinalIgnoreCase)))
             {
                 MessageBox.Show("A preset with that name already exists.", "Duplicate Preset",
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
