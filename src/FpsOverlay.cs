@@ -29,7 +29,7 @@ namespace FenvaBex
         private const uint PROCESS_QUERY_LIMITED_INFORMATION = 0x1000;
         private const uint STILL_ACTIVE = 259;
 
-        // window/rect reading users32 for detecting if game is fullscreen & active
+        // window/rect reading user32 for detecting if game is fullscreen & active
         [StructLayout(LayoutKind.Sequential)]
         private struct RECT
         {
@@ -117,7 +117,7 @@ namespace FenvaBex
             this.ShowInTaskbar = false;
             this.TopMost = true;
             this.StartPosition = FormStartPosition.Manual;
-            this.Size = new Size(170 + 100, 34);
+            this.Size = new Size(270, 34);
             this.BackColor = KeyColor;
             this.TransparencyKey = KeyColor;
             this.Opacity = _targetOpacity;
@@ -190,11 +190,11 @@ namespace FenvaBex
 
             // The live process name is preferred. The profile name is used if the process is gone
             // or cannot be read.
-            string executableName = TryGetProcessName(pid) is var resolved && !string.IsNullOrWhiteSpace(resolved) ? resolved : game.ProcessNameWithoutExtension;
+            string processName = TryGetProcessName(pid) is var resolved && !string.IsNullOrWhiteSpace(resolved) ? resolved : game.ProcessNameWithoutExtension;
             _monitor.BeginSession(
                 gameName: game.Name,
                 executableName: game.ExecutableName,
-                processName: executableName,
+                processName: processName,
                 presetName: game.SelectedPreset,
                 engineName: game.Engine.ToString(),
                 pid: pid);
@@ -243,7 +243,7 @@ namespace FenvaBex
                 return;
             }
             // The overlay is 270x34 with the 1% low column and 264x34 without it.
-            Size = _show1PercentLow ? new Size(270, 34) : new Size(164 + 100, 34);
+            Size = _show1PercentLow ? new Size(270, 34) : new Size(264, 34);
         }
 
         public void ApplyPosition(string position, int customX, int customY)
@@ -254,7 +254,7 @@ namespace FenvaBex
 
             // A 1920x1080 rectangle is assumed when no primary screen is reported.
             Rectangle screen = (Screen.PrimaryScreen != null ? Screen.PrimaryScreen.Bounds : new Rectangle(0, 0, 1920, 1080));
-            Point target = position switch
+            Location = position switch
             {
                 "Top Right" => new Point(screen.Right - Width - 16, screen.Top + 16),
                 "Top Center" => new Point(screen.Left + (screen.Width - Width) / 2, screen.Top + 16),
@@ -263,7 +263,6 @@ namespace FenvaBex
                 "Custom" => ClampToVirtualScreen(customX, customY),
                 _ => new Point(screen.Left + 16, screen.Top + 16)
             };
-            Location = target;
         }
 
         private Point ClampToVirtualScreen(int x, int y)
@@ -322,12 +321,10 @@ namespace FenvaBex
             {
                 // Ends the session as soon as its process is gone, even if no other game is in
                 // front. EndSession may return null, and then nothing is reported.
-                int activePid = _monitor.ActiveSessionPid;
-                string activeName = _monitor.ActiveSessionProcessName;
-                if (!IsProcessAlive(activePid, activeName))
+                if (!IsProcessAlive(_monitor.ActiveSessionPid, _monitor.ActiveSessionProcessName))
                 {
-                    var sum = _monitor.EndSession();
-                    if (sum != null) SessionCompleted?.Invoke(sum);
+                    var summary = _monitor.EndSession();
+                    if (summary != null) SessionCompleted?.Invoke(summary);
                 }
             }
 
@@ -357,8 +354,8 @@ namespace FenvaBex
                 // reports the current one first.
                 if (_monitor.HasActiveSession)
                 {
-                    var oldSum = _monitor.EndSession();
-                    if (oldSum != null) SessionCompleted?.Invoke(oldSum);
+                    var previousSummary = _monitor.EndSession();
+                    if (previousSummary != null) SessionCompleted?.Invoke(previousSummary);
                 }
                 BeginGameSession(matchedGame, fgPid);
                 return;

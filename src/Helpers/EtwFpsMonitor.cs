@@ -211,8 +211,8 @@ public sealed class EtwFpsMonitor : IDisposable
         int severe50 = 0;
         int underEightMs = 0;
         int eightToSixteen = 0;
-        int sixteenToTwo = 0;
-        int overTwo = 0;
+        int sixteenToThirtyThree = 0;
+        int overThirtyThree = 0;
 
         for (var i = 0; i < frameTimesMs.Count; i++)
         {
@@ -224,8 +224,8 @@ public sealed class EtwFpsMonitor : IDisposable
             // 100.
             if (ft < 8.333f) underEightMs++;
             else if (ft < 16.667f) eightToSixteen++;
-            else if (ft < 33.333f) sixteenToTwo++;
-            else { overTwo++; stutter33++; if (ft >= 50f) severe50++; }
+            else if (ft < 33.333f) sixteenToThirtyThree++;
+            else { overThirtyThree++; stutter33++; if (ft >= 50f) severe50++; }
         }
 
         // Percentiles require a sorted copy (this runs once per session, off the hot path).
@@ -270,8 +270,8 @@ public sealed class EtwFpsMonitor : IDisposable
 
             PctUnder8_3Ms = underEightMs * 100.0 / n,
             Pct8_3To16_7Ms = eightToSixteen * 100.0 / n,
-            Pct16_7To33_3Ms = sixteenToTwo * 100.0 / n,
-            PctOver33_3Ms = overTwo * 100.0 / n,
+            Pct16_7To33_3Ms = sixteenToThirtyThree * 100.0 / n,
+            PctOver33_3Ms = overThirtyThree * 100.0 / n,
 
             Timeline = DownsampleTimeline(timeline, 180)
         };
