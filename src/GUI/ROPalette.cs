@@ -24,10 +24,7 @@ namespace FenvaBex.GUI {
         public static readonly Color AccentRust = Color.FromArgb(214, 28, 52);       // Crimson Red (Dark Theme)
         public static readonly Color AccentRustBright = Color.FromArgb(248, 54, 78);       // Bright Crimson Red
         
-        /// <summary>
-        /// The value is a dark crimson, not an amber. Choose by the RGB triple, not the name.
-        /// </summary>
-        public static readonly Color AccentAmber = Color.FromArgb(142, 18, 42);       // Dark Crimson Red (Hover state)
+        public static readonly Color AccentCrimsonDark = Color.FromArgb(142, 18, 42);       // Dark Crimson Red (Hover state)
         public static readonly Color AccentCrimson = Color.FromArgb(244, 63, 94);       // Crimson Red accent
 
         public static readonly Color HudGreen = Color.FromArgb(16, 185, 129);      // HUD active state (#10b981)

@@ -61,7 +61,7 @@ public class ROThemeContainer : VTSThemeContainer
         using (var accentBrush = new LinearGradientBrush(
             new Rectangle(0, 0, Math.Max(1, Width), 2),
             ROPalette.AccentRustBright,
-            ROPalette.AccentAmber,
+            ROPalette.AccentCrimsonDark,
             0f))
         {
             // The brush rectangle is kept at least 1 px wide because a zero-width gradient
@@ -83,7 +83,7 @@ public class ROThemeContainer : VTSThemeContainer
             using var iconBrush = new LinearGradientBrush(
                 new Rectangle(14, 13, 4, Header - 24),
                 ROPalette.AccentRustBright,
-                ROPalette.AccentAmber,
+                ROPalette.AccentCrimsonDark,
                 90f);
             using var iconPath = ThemeModule.GetResponsiveRoundedPath(new Rectangle(14, 13, 4, Header - 24), 2);
             G.FillPath(iconBrush, iconPath);
