@@ -152,7 +152,7 @@ int CloseHandle(void *object)
 /* --- Optimizer --- */
 /* A process handle is the one OpenProcess above gives: the process id times four. */
 
-static int win_error(int e) { return e == EPERM ? 5 /* ERROR_ACCESS_DENIED */ : 87 /* ERROR_INVALID_PARAMETER */; }
+static int win_error(int e) { return e == EPERM ? 5 /* ERROR_ACCESS_DENIED */ : ERROR_INVALID_PARAMETER; }
 
 static uint64_t online_mask(void)
 {
@@ -181,12 +181,12 @@ int SetProcessAffinityMask(void *process, uintptr_t processMask)
     CPU_ZERO(&set);
     for (int cpu = 0; cpu < 64; cpu++)
         if (processMask & (1ULL << cpu)) CPU_SET(cpu, &set);
-    if (processMask == 0 || (processMask & ~online_mask()) != 0) { errno = 87; return 0; }
+    if (processMask == 0 || (processMask & ~online_mask()) != 0) { errno = ERROR_INVALID_PARAMETER; return 0; }
 
     char path[64];
     snprintf(path, sizeof path, "/proc/%d/task", (int)pid);
     DIR *tasks = opendir(path);
-    if (!tasks) { errno = 87; return 0; }
+    if (!tasks) { errno = ERROR_INVALID_PARAMETER; return 0; }
     int ok = 1, err = 0;
     struct dirent *task;
     while ((task = readdir(tasks)) != NULL) {
@@ -227,7 +227,7 @@ static int in_cpu_list(const char *list, int cpu)
  * class 0 and the others 1, as Windows ranks them. */
 int GetLogicalProcessorInformationEx(int relationship, unsigned char *buffer, uint32_t *length)
 {
-    if (relationship != 0) { errno = 87; return 0; }
+    if (relationship != 0) { errno = ERROR_INVALID_PARAMETER; return 0; }
     char atom[256] = "", line[256], path[128];
     int hybrid = read_line("/sys/devices/cpu_atom/cpus", atom, sizeof atom);
     uint64_t cores[64];
@@ -246,7 +246,7 @@ int GetLogicalProcessorInformationEx(int relationship, unsigned char *buffer, ui
         if (!seen && mask) cores[count++] = mask;
     }
     uint32_t needed = (uint32_t)count * 48;
-    if (count == 0) { errno = 87; return 0; }
+    if (count == 0) { errno = ERROR_INVALID_PARAMETER; return 0; }
     if (!buffer || *length < needed) { *length = needed; errno = 122; /* ERROR_INSUFFICIENT_BUFFER */ return 0; }
     memset(buffer, 0, needed);
     for (int i = 0; i < count; i++) {
