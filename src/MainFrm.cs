@@ -47,7 +47,7 @@ namespace FenvaBex
         private ToolStripMenuItem openPacksToolStripMenuItem;
         private ToolStripSeparator toolStripSeparator1;
         private ToolStripMenuItem exitToolStripMenuItem1;
-        private ToolStripMenuItem aboutToolStripMenuItem;
+        private ToolStripMenuItem helpToolStripMenuItem;
         private ToolStripMenuItem openLogFileToolStripMenuItem;
         private ToolStripMenuItem openLogFilePathToolStripMenuItem;
         private ToolStripMenuItem openSettingsFilePathToolStripMenuItem;
@@ -64,9 +64,9 @@ namespace FenvaBex
         private ROSidebarItem navAbout;
         private ROSeparator sepSidebar;
         private ROLaunchButton launchButton1;
-        private ROLabel roLabel1;
+        private ROLabel lblStudioName;
         private LinkLabel _lnkWebsite;
-        private Label label1;
+        private Label lblCheckForUpdates;
         private ROToggle updateToggle;
         private Panel pnlContent;
         private Panel pnlDashboard;
@@ -200,11 +200,11 @@ namespace FenvaBex
         private Panel pnlAbout;
         private ROGroupBox grpLinks;
         private Panel cardPanel;
-        private ROLabel roLabel2;
+        private ROLabel lblAboutTitle;
         private Label lblDescription;
-        private AboutLinkTile linkWebsite;
-        private AboutLinkTile aboutLinkTile1;
         private AboutLinkTile linkDocs;
+        private AboutLinkTile linkDonations;
+        private AboutLinkTile linkWebsite;
         private AboutLinkTile linkDiscord;
         private AboutLinkTile linkGitHub;
         private ROGroupBox grpDiagnostics;
