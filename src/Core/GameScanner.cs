@@ -646,12 +646,12 @@ public static class GameScanner
                 .ToList();
 
             // Pair resolution: a "<Name>Client" executable is tracked while "<Name>" is launched.
-            var clientExe = allExes.FirstOrDefault(p => Path.GetFileName(p).Equals("start_protected_game.exe", StringComparison.OrdinalIgnoreCase));
+            var protectedLauncherExe = allExes.FirstOrDefault(p => Path.GetFileName(p).Equals("start_protected_game.exe", StringComparison.OrdinalIgnoreCase));
 
-            var factoryExe = allExes.FirstOrDefault(p => Path.GetFileNameWithoutExtension(p).EndsWith("Client", StringComparison.OrdinalIgnoreCase));
-            if (factoryExe != null)
+            var clientExe = allExes.FirstOrDefault(p => Path.GetFileNameWithoutExtension(p).EndsWith("Client", StringComparison.OrdinalIgnoreCase));
+            if (clientExe != null)
             {
-                var stem = Path.GetFileNameWithoutExtension(factoryExe);
+                var stem = Path.GetFileNameWithoutExtension(clientExe);
                 // EndsWith("Client") guarantees at least 6 characters, so the slice cannot throw.
                 // For example, "GameClient" gives "Game". A file named just "Client.exe" gives an
                 // empty stem, which never matches.
@@ -662,7 +662,7 @@ public static class GameScanner
                     // A "<Name>Client"/"<Name>" pair returns before the Unreal search. The Client
                     // executable is tracked, and an explicit launch path still overrides the base
                     // executable.
-                    return (factoryExe, string.IsNullOrWhiteSpace(launchExecutablePath) ? baseExe : launchExecutablePath);
+                    return (clientExe, string.IsNullOrWhiteSpace(launchExecutablePath) ? baseExe : launchExecutablePath);
                 }
             }
 
@@ -686,7 +686,7 @@ public static class GameScanner
                     {
                         // The fallback chain ends with the tracked executable itself, so the
                         // launch path is never left empty here.
-                        launchExecutablePath = clientExe ?? allExes.FirstOrDefault() ?? executablePath;
+                        launchExecutablePath = protectedLauncherExe ?? allExes.FirstOrDefault() ?? executablePath;
                     }
 
                     return (executablePath, launchExecutablePath);
@@ -711,8 +711,7 @@ public static class GameScanner
                 executablePath = eligibleExes[0];
                 // The protected launcher is preferred for launching if present, otherwise the
                 // tracked executable.
-                var present = string.IsNullOrWhiteSpace(launchExecutablePath) ? clientExe ?? executablePath : launchExecutablePath;
-                return (executablePath, present);
+                return (executablePath, string.IsNullOrWhiteSpace(launchExecutablePath) ? protectedLauncherExe ?? executablePath : launchExecutablePath);
             }
 
             // A depth of 2 covers the root plus two folder levels. For example,
@@ -725,14 +724,13 @@ public static class GameScanner
             if (deepFallbackExes.Count > 0)
             {
                 executablePath = deepFallbackExes[0];
-                var present = string.IsNullOrWhiteSpace(launchExecutablePath) ? clientExe ?? executablePath : launchExecutablePath;
-                return (executablePath, present);
+                return (executablePath, string.IsNullOrWhiteSpace(launchExecutablePath) ? protectedLauncherExe ?? executablePath : launchExecutablePath);
             }
 
             // Absolute fallback for protected-only installs
-            if (clientExe != null)
+            if (protectedLauncherExe != null)
             {
-                return (clientExe, clientExe);
+                return (protectedLauncherExe, protectedLauncherExe);
             }
         }
         catch

@@ -126,7 +126,7 @@ namespace FenvaBex.Core
             }
 
             // Fallback: guess the file name based on the config format
-            string extension = pack.ConfigFormat.ToLowerInvariant() switch
+            string fileName = pack.ConfigFormat.ToLowerInvariant() switch
             {
                 "ini" => "Engine.ini",
                 "json" => "settings.json",
@@ -137,10 +137,10 @@ namespace FenvaBex.Core
             // If both folders are blank, only the file name is returned.
             if (string.IsNullOrWhiteSpace(game.ConfigDirectory))
             {
-                return Path.Combine(game.InstallDirectory, extension);
+                return Path.Combine(game.InstallDirectory, fileName);
             }
 
-            return Path.Combine(game.ConfigDirectory, extension);
+            return Path.Combine(game.ConfigDirectory, fileName);
         }
 
         /// <summary>

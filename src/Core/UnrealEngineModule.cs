@@ -46,7 +46,7 @@ public static class UnrealEngineModule
             { "bViewAccelerationEnabled", "False" }
         };
 
-        string engineIniPath = Path.Combine(game.ConfigDirectory!, "Engine.ini");
+        string engineIniPath = Path.Combine(game.ConfigDirectory, "Engine.ini");
         // A backup is made only when none exists yet, so the .bak file keeps the state from before
         // the first run.
         BackupFile(engineIniPath);
@@ -68,7 +68,7 @@ public static class UnrealEngineModule
             { "FrameRateLimit", game.FpsLimit <= 0 ? "0.000000" : game.FpsLimit.ToString("0.000000", CultureInfo.InvariantCulture) }
         };
 
-        string userSettingsIniPath = Path.Combine(game.ConfigDirectory!, "GameUserSettings.ini");
+        string userSettingsIniPath = Path.Combine(game.ConfigDirectory, "GameUserSettings.ini");
         BackupFile(userSettingsIniPath);
         // Reuses the game's own settings header if it has one, so values are not written under a
         // second, generic section.
@@ -164,8 +164,8 @@ public static class UnrealEngineModule
 
         // Plain fog is on for Balanced, Recommended and Ultra, while volumetric fog is on only for
         // Recommended and Ultra. Both are off whenever enableFog is false.
-        bool isVolumetricFogAllowed = enableFog && (preset == "Recommended (Optimized)" || preset == "Ultra (Maximum Visuals)" || preset == "Balanced (Quality & Speed)");
-        settings["r.Fog"] = isVolumetricFogAllowed ? "1" : "0";
+        bool isFogAllowed = enableFog && (preset == "Recommended (Optimized)" || preset == "Ultra (Maximum Visuals)" || preset == "Balanced (Quality & Speed)");
+        settings["r.Fog"] = isFogAllowed ? "1" : "0";
         settings["r.VolumetricFog"] = (enableFog && (preset == "Recommended (Optimized)" || preset == "Ultra (Maximum Visuals)")) ? "1" : "0";
 
         // These keys follow the Lumen toggle, so turning it on again lifts what an earlier apply set.
@@ -316,8 +316,8 @@ public static class UnrealEngineModule
             int sectionEndIndex = lines.Count;
             for (int j = sectionIndex + 1; j < lines.Count; j++)
             {
-                var tj = lines[j].Trim();
-                if (tj.StartsWith("[") && tj.EndsWith("]")) { sectionEndIndex = j; break; }
+                var trimmed = lines[j].Trim();
+                if (trimmed.StartsWith("[") && trimmed.EndsWith("]")) { sectionEndIndex = j; break; }
             }
 
             var remaining = new Dictionary<string, string>(section.Value, StringComparer.OrdinalIgnoreCase);
