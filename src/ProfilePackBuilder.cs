@@ -124,15 +124,15 @@ namespace FenvaBex
 
         private void StyleDataGrid()
         {
-            dgvSettings.DefaultCellStyle.BackColor = Color.FromArgb(22, 22, 29);
-            dgvSettings.DefaultCellStyle.ForeColor = Color.FromArgb(242, 242, 246);
+            dgvSettings.DefaultCellStyle.BackColor = ROPalette.SurfaceCard;
+            dgvSettings.DefaultCellStyle.ForeColor = ROPalette.TextPrimary;
             dgvSettings.DefaultCellStyle.SelectionBackColor = Color.FromArgb(66, 22, 32);
             dgvSettings.DefaultCellStyle.SelectionForeColor = Color.White;
             dgvSettings.DefaultCellStyle.Font = new Font("Segoe UI", 8.75f);
             dgvSettings.DefaultCellStyle.Padding = new Padding(6, 0, 6, 0);
             dgvSettings.AlternatingRowsDefaultCellStyle.BackColor = Color.FromArgb(18, 18, 25);
             dgvSettings.ColumnHeadersDefaultCellStyle.BackColor = Color.FromArgb(28, 28, 38);
-            dgvSettings.ColumnHeadersDefaultCellStyle.ForeColor = Color.FromArgb(242, 242, 246);
+            dgvSettings.ColumnHeadersDefaultCellStyle.ForeColor = ROPalette.TextPrimary;
             dgvSettings.ColumnHeadersDefaultCellStyle.Font = new Font("Segoe UI", 8.5f, FontStyle.Bold);
             dgvSettings.ColumnHeadersDefaultCellStyle.SelectionBackColor = Color.FromArgb(28, 28, 38);
             dgvSettings.RowTemplate.Height = 26;
@@ -252,11 +252,11 @@ namespace FenvaBex
             {
                 if (isUnreal)
                 {
-                    string game1 = Path.Combine(resolved, "GameUserSettings.ini");
-                    string engine = Path.Combine(resolved, "Engine.ini");
+                    string gameUserSettingsIni = Path.Combine(resolved, "GameUserSettings.ini");
+                    string engineIni = Path.Combine(resolved, "Engine.ini");
                     // Falls back to Engine.ini even when that file does not exist, so Unreal games
                     // always get a path here.
-                    string candidate = File.Exists(game1) ? game1 : engine;
+                    string candidate = File.Exists(gameUserSettingsIni) ? gameUserSettingsIni : engineIni;
                     return JsonProfilePackManager.MakePortableConfigPath(candidate, game.InstallDirectory);
                 }
                 
@@ -912,19 +912,19 @@ namespace FenvaBex
         // ---- Custom Theme-Consistent Dialogs ----
         private string PromptForText(string title, string message, string defaultValue)
         {
-            using var dlg = new FenvaBex.TextPromptDlg(title, message, defaultValue);
+            using var dlg = new TextPromptDlg(title, message, defaultValue);
             return dlg.ShowDialog(this) == DialogResult.OK ? dlg.InputText : null;
         }
 
-        private FenvaBex.Core.GameProfilePack ShowInstalledPackPickerDialog()
+        private GameProfilePack ShowInstalledPackPickerDialog()
         {
-            using var dlg = new FenvaBex.InstalledPackPickerDlg(FenvaBex.Core.JsonProfilePackManager.Packs);
+            using var dlg = new InstalledPackPickerDlg(JsonProfilePackManager.Packs);
             return dlg.ShowDialog(this) == DialogResult.OK ? dlg.SelectedPack : null;
         }
 
         private Dictionary<string, string> ShowKeyPickerDialog(Dictionary<string, string> parsed, string fileName)
         {
-            using var dlg = new FenvaBex.KeyPickerDlg(parsed, fileName, cmbScope.Text);
+            using var dlg = new KeyPickerDlg(parsed, fileName, cmbScope.Text);
             return dlg.ShowDialog(this) == DialogResult.OK ? dlg.SelectedEntries : null;
         }
 
