@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.Windows.Forms;
 using FenvaBex.Core;
+using FenvaBex.GUI;
 
 namespace FenvaBex;
 
@@ -71,8 +72,8 @@ public partial class InstalledPackPickerDlg : Form
 
         Color backColor = selected
             ? Color.FromArgb(48, 22, 28)
-            : Color.FromArgb(22, 22, 29);
-        Color textColor = selected ? Color.White : Color.FromArgb(242, 242, 246);
+            : ROPalette.SurfaceCard;
+        Color textColor = selected ? Color.White : ROPalette.TextPrimary;
 
         using (var brush = new SolidBrush(backColor))
         {
@@ -82,7 +83,7 @@ public partial class InstalledPackPickerDlg : Form
         // crimson left-edge accent on the selected row.
         if (selected)
         {
-            using var accent = new SolidBrush(Color.FromArgb(214, 28, 52));
+            using var accent = new SolidBrush(ROPalette.AccentRust);
             e.Graphics.FillRectangle(accent, e.Bounds.Left, e.Bounds.Top, 3, e.Bounds.Height);
         }
 

@@ -187,15 +187,15 @@ public partial class ThrottleListDlg : Form
         bool selected = (e.State & DrawItemState.Selected) == DrawItemState.Selected;
         Color backColor = selected
             ? Color.FromArgb(48, 22, 28)
-            : Color.FromArgb(22, 22, 29);
-        Color foreColor = selected ? Color.White : Color.FromArgb(242, 242, 246);
+            : ROPalette.SurfaceCard;
+        Color foreColor = selected ? Color.White : ROPalette.TextPrimary;
 
         using (var bg = new SolidBrush(backColor))
             e.Graphics.FillRectangle(bg, e.Bounds);
 
         if (selected)
         {
-            using var accent = new SolidBrush(Color.FromArgb(214, 28, 52));
+            using var accent = new SolidBrush(ROPalette.AccentRust);
             e.Graphics.FillRectangle(accent, e.Bounds.Left, e.Bounds.Top, 3, e.Bounds.Height);
         }
 
