@@ -194,7 +194,7 @@ namespace FenvaBex
             this.cmbThrottleApps.Size = new Size(198, 30);
             this.cmbThrottleApps.TabIndex = 15;
 
-            // Launch Arguments Label - ON ITS OWN ROW
+            // Launch Arguments Label
             this.lblLaunchArgs.AutoSize = true;
             this.lblLaunchArgs.Font = new Font("Segoe UI", 8.5f, FontStyle.Bold);
             this.lblLaunchArgs.ForeColor = Color.FromArgb(242, 242, 246);
@@ -204,7 +204,7 @@ namespace FenvaBex
             this.lblLaunchArgs.TabIndex = 16;
             this.lblLaunchArgs.Text = "Custom Launch Arguments (passed when using LAUNCH GAME):";
 
-            // Launch Arguments TextBox - ON ITS OWN ROW BELOW THE LABEL
+            // Launch Arguments TextBox
             this.txtLaunchArgs.BackColor = Color.Transparent;
             this.txtLaunchArgs.Location = new Point(16, 371);
             this.txtLaunchArgs.MaxLength = 512;
